@@ -84,11 +84,11 @@ public class PlatformContainer : MonoBehaviour
     {
         if (Input.GetMouseButtonDown(0))
         {
-            PlatformUp();
             for (int i = 0; i < transform.childCount; i++)
             {
                 transform.GetChild(i).GetComponent<RandomRotation>().enabled = false;
             }
+            PlatformUp();
         }
     }
 
