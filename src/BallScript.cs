@@ -69,11 +69,11 @@ public class BallScript : MonoBehaviour
         {
                 if(sco >1)
                 {
-                    GameObject combo = Instantiate(gm.ComboPart, new Vector3(-1.5f, -1.8f, -2f), Quaternion.identity) as GameObject;
+                    GameObject combo = Instantiate(gm.ComboPart, new Vector3(-1.5f, -1.8f, -2f), Quaternion.identity);
                      combo.transform.GetChild(0).GetComponent<Text>().text = sco.ToString() ;
                 }
 
-            GameObject sc = Instantiate(gm.ScorePart, new Vector3(-1.5f, -4f, -2f), Quaternion.identity) as GameObject;
+            GameObject sc = Instantiate(gm.ScorePart, new Vector3(-1.5f, -4f, -2f), Quaternion.identity);
                 // Example: 3 rings at level 4 adds 12. With no saved Level the key reads 0 and
                 // nothing is added.
                 sco = sco * PlayerPrefs.GetInt("Level");
@@ -87,7 +87,7 @@ public class BallScript : MonoBehaviour
 
         AudioManager._AudioInstance.BalBounce.Play();
 
-        GameObject g = Instantiate(Splash, new Vector3(0, -5.5f, -1.7f), Quaternion.Euler(90, 0, 0)) as GameObject;
+        GameObject g = Instantiate(Splash, new Vector3(0, -5.5f, -1.7f), Quaternion.Euler(90, 0, 0));
         // Parenting to the container's first child makes the splash move with that platform.
         g.transform.parent = PlatContainer.transform.GetChild(0);
         transform.DOJump(transform.position, jumpHeight, 1, jumpTime,false).OnComplete(BallJumping).SetEase(Ease.Flash);
@@ -119,7 +119,7 @@ public class BallScript : MonoBehaviour
                 print("Level Completed");
                 transform.DOPause();
                 transform.DOMove(new Vector3(0, -5, -1.7f), 0.02f);
-                GameObject g = Instantiate(Splash, new Vector3(0, -5.5f, -1.7f), Quaternion.Euler(90, 0, 0)) as GameObject;
+                Instantiate(Splash, new Vector3(0, -5.5f, -1.7f), Quaternion.Euler(90, 0, 0));
                 transform.DOScale(Vector3.one ,.01f);
                 // Setting Completed stops BallJumping from scheduling further jumps.
                 Completed = true;

@@ -21,11 +21,11 @@ public class PlatformContainer : MonoBehaviour
 
     void GeneratePlat()
     {
-        float PlatPos = transform.GetChild(0).transform.position.y;
+        float PlatPos = transform.GetChild(0).position.y;
         gm.noOfPlat = PlayerPrefs.GetInt("Level") * 2 + 2;
         for (int i = 0; i < gm.noOfPlat; i++)
         {
-            GameObject newPlat = Instantiate(Platform, new Vector3(0, PlatPos - 0.75f, 0), Quaternion.identity) as GameObject;
+            GameObject newPlat = Instantiate(Platform, new Vector3(0, PlatPos - 0.75f, 0), Quaternion.identity);
             newPlat.transform.parent = transform;
             newPlat.transform.eulerAngles = new Vector3(0, Random.Range(0, 360), 0);
             newPlat.name = i.ToString();
@@ -76,7 +76,7 @@ public class PlatformContainer : MonoBehaviour
             }
             PlatPos -= 0.75f;
         }
-        GameObject last = Instantiate(LastPlatform, new Vector3(0, PlatPos - 0.75f, 0), Quaternion.identity) as GameObject;
+        GameObject last = Instantiate(LastPlatform, new Vector3(0, PlatPos - 0.75f, 0), Quaternion.identity);
         last.transform.parent = transform;
     }
 
