@@ -31,47 +31,47 @@ public class PlatformContainer : MonoBehaviour
             newPlat.name = i.ToString();
             if (PlayerPrefs.GetInt("Level") > 0 && PlayerPrefs.GetInt("Level") < 3)
             {
-                int rand = Random.Range(2 - 1, 3 - 1);
+                int rand = Random.Range(1, 2);
                 newPlat.transform.GetChild(rand).gameObject.SetActive(true);
             }
             else if (PlayerPrefs.GetInt("Level") > 2 && PlayerPrefs.GetInt("Level") < 5)
             {
-                int rand = Random.Range(3 - 2, 4 - 1);
+                int rand = Random.Range(1, 3);
                 newPlat.transform.GetChild(rand).gameObject.SetActive(true);
             }
             else if (PlayerPrefs.GetInt("Level") > 4 && PlayerPrefs.GetInt("Level") < 7)
             {
-                int rand = Random.Range(4 - 3, 5 - 1);
+                int rand = Random.Range(1, 4);
                 newPlat.transform.GetChild(rand).gameObject.SetActive(true);
             }
             else if (PlayerPrefs.GetInt("Level") > 6 && PlayerPrefs.GetInt("Level") < 9)
             {
-                int rand = Random.Range(5 - 3, 6 - 1);
+                int rand = Random.Range(2, 5);
                 newPlat.transform.GetChild(rand).gameObject.SetActive(true);
             }
             else if (PlayerPrefs.GetInt("Level") > 8 && PlayerPrefs.GetInt("Level") < 11)
             {
-                int rand = Random.Range(6 - 3, 7 - 1);
+                int rand = Random.Range(3, 6);
                 newPlat.transform.GetChild(rand).gameObject.SetActive(true);
             }
             else if (PlayerPrefs.GetInt("Level") > 10 && PlayerPrefs.GetInt("Level") < 13)
             {
-                int rand = Random.Range(7 - 3, 8 - 1);
+                int rand = Random.Range(4, 7);
                 newPlat.transform.GetChild(rand).gameObject.SetActive(true);
             }
             else if (PlayerPrefs.GetInt("Level") > 12 && PlayerPrefs.GetInt("Level") < 15)
             {
-                int rand = Random.Range(8 - 3, 9 - 1);
+                int rand = Random.Range(5, 8);
                 newPlat.transform.GetChild(rand).gameObject.SetActive(true);
             }
             else if (PlayerPrefs.GetInt("Level") > 14 && PlayerPrefs.GetInt("Level") < 17)
             {
-                int rand = Random.Range(9 - 3, 10 - 1);
+                int rand = Random.Range(6, 9);
                 newPlat.transform.GetChild(rand).gameObject.SetActive(true);
             }
             else if (PlayerPrefs.GetInt("Level") > 16)
             {
-                int rand = Random.Range(10 - 3, 10 - 1);
+                int rand = Random.Range(7, 9);
                 newPlat.transform.GetChild(rand).gameObject.SetActive(true);
             }
             PlatPos -= 0.75f;
